@@ -132,7 +132,7 @@ public class PianoNote : MonoBehaviour
         {
             ColorKeyPreview();
         }
-        else if (Variables.Instance.Mode == Variables.GameMode.Sandbox || !AppManager.Instance.IsPlaying)
+        else if (Variables.Instance.Mode == Variables.GameMode.Free || !AppManager.Instance.IsPlaying)
         {
             ColorKeyHit();
         }

@@ -178,3 +178,15 @@ public class SerializableDictionary<TKey, TValue, TValueStorage> : SerializableD
 		storage[i].data = value;
 	}
 }
+
+/// <summary>
+/// Holds Storage, the wrapper in which the three-parameter SerializableDictionary keeps each value.
+/// </summary>
+public class SerializableDictionary
+{
+	[System.Serializable]
+	public class Storage<T>
+	{
+		public T data;
+	}
+}

@@ -4,7 +4,7 @@ using UnityEngine;
 using DG.Tweening;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Melody;
+using static Melody;
 
 public class SheetManager : MonoBehaviour
 {

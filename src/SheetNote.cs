@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.UI;
-using Melody;
+using static Melody;
 
 public class SheetNote : MonoBehaviour
 {

@@ -38,3 +38,14 @@ public static class TransformExtensionMethods
         return null;
     }
 }
+
+/// <summary>
+/// Vector2 and Vector3 are structs, so each method returns a modified copy.
+/// </summary>
+public static class VectorExtensionMethods
+{
+    public static Vector3 WithY(this Vector3 v, float y) => new Vector3(v.x, y, v.z);
+    public static Vector3 WithZ(this Vector3 v, float z) => new Vector3(v.x, v.y, z);
+
+    public static Vector2 WithX(this Vector2 v, float x) => new Vector2(x, v.y);
+}

@@ -602,7 +602,7 @@ public class UIManager : MonoBehaviour
             }
 
             // Button start UI enabler
-            buttonStartUIEnabler.Interactable = Variables.Instance.Mode != Variables.GameMode.None;
+            buttonStartUIEnabler.Interactable = Variables.Instance.Mode != Variables.GameMode.Free;
         }
 
         // Advanced settings UI enablers

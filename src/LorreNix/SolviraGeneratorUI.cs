@@ -79,7 +79,7 @@ public class SolviraGeneratorUI {
 			// Dropdown parameter with the Result type produces nothing.
 			switch (item.Param.Type) {
 				case DataModel.ParameterType.Slider: //The object is a slider
-					if(type == SolviraGenerator.ItemType.Param){
+					if(type == SolviraGenerator.ItemType.Parameter){
 						Parameters.SliderBlockV2 slider = GenerateUISlider(item.Param, item.LocalizedLabel, container,  generateBindings);
 						if(slider != null){
 							AddToGroup(slider.gameObject, item.UiGroup);
@@ -88,7 +88,7 @@ public class SolviraGeneratorUI {
 					}
 				break;
 				case DataModel.ParameterType.Bool: //The object is a toggle
-					if(type == SolviraGenerator.ItemType.Param){
+					if(type == SolviraGenerator.ItemType.Parameter){
 						UnityEngine.UI.Toggle toggle = GenerateUIToggle(item.Param, item.LocalizedLabel, container, generateBindings);
 						if(toggle != null){
 							AddToGroup(toggle.gameObject, item.UiGroup);
@@ -97,7 +97,7 @@ public class SolviraGeneratorUI {
 					}
 				break;
 				case DataModel.ParameterType.Dropdown: //The object is a dropdown
-					if(type == SolviraGenerator.ItemType.Param){
+					if(type == SolviraGenerator.ItemType.Parameter){
 						UnityEngine.UI.Dropdown dropdown = GenerateUIDropdown(item.Param, item.LocalizedLabel, container, generateBindings);
 						if(dropdown != null){
 							AddToGroup(dropdown.gameObject, item.UiGroup);
@@ -110,7 +110,7 @@ public class SolviraGeneratorUI {
 				case DataModel.ParameterType.Int: //The object is an inputfield
 				case DataModel.ParameterType.Float:
 				case DataModel.ParameterType.String:
-					if(type == SolviraGenerator.ItemType.Param){
+					if(type == SolviraGenerator.ItemType.Parameter){
 						UnityEngine.UI.InputField inputfield = GenerateUIInputfield(item.Param, item.LocalizedLabel, container, generateBindings);
 						if(inputfield != null){
 							AddToGroup(inputfield.gameObject, item.UiGroup);
