@@ -207,6 +207,7 @@ namespace UnityEngine
             }
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
+            Player.InitSerialized(c, 0);
             components.Add(c);
             (c as BoxCollider)?.Fit();
             Player.Created(c);

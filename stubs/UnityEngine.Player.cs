@@ -479,6 +479,36 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// As the engine's serializer does, a serialized field is never null: strings, lists,
+        /// arrays and serializable classes are created empty.
+        /// </summary>
+        internal static void InitSerialized(object target, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                Type type = f.FieldType;
+                if (f.GetValue(target) != null || typeof(Object).IsAssignableFrom(type) || type.IsValueType || type.IsAbstract)
+                {
+                    continue;
+                }
+                if (type == typeof(string))
+                {
+                    f.SetValue(target, "");
+                }
+                else if (type.IsArray)
+                {
+                    f.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
+                }
+                else if (IsList(type) || (type.IsDefined(typeof(SerializableAttribute)) && !typeof(IDictionary).IsAssignableFrom(type) && depth < 4 && type.GetConstructor(Type.EmptyTypes) != null))
+                {
+                    object value = Activator.CreateInstance(type);
+                    f.SetValue(target, value);
+                    InitSerialized(value, depth + 1);
+                }
+            }
+        }
+
         private static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth = 0)
         {
             foreach (FieldInfo f in SerializedFields(from.GetType()))
