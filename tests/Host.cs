@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Linq;
+using LorreNix.QLM;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// Loads the scenes that example/ builds. Behind the licence gate: the menu's QLMLicenseManager
+/// object is removed before its first frame.
+/// </summary>
+public static class Host
+{
+    public static void Load(int scene)
+    {
+        Player.Reset();
+        Player.AddScene("Menu", () =>
+        {
+            Scenes.BuildMenu();
+            UnityEngine.Object.DestroyImmediate(UnityEngine.Object.FindObjectOfType<QLMLicenseManager>().gameObject);
+        });
+        Player.AddScene("Game", Scenes.BuildGame);
+        SceneManager.LoadScene(scene);
+        Player.Frame();
+    }
+
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+    /// <summary>
+    /// Runs the action and gives what it printed.
+    /// </summary>
+    public static string Output(Action action)
+    {
+        TextWriter before = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(before);
+        }
+        return log.ToString();
+    }
+
+    public static PianoNote[] Keys() => PianoManager.Instance.PianoNotes.Values.OrderBy(k => (int)k.KeyOctave * 12 + (int)k.KeyNote).ToArray();
+}
