@@ -11,9 +11,10 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public static class Host
 {
-    public static void Load(int scene)
+    public static void Load(int scene, Action beforeFirstFrame = null)
     {
         Player.Reset();
+        beforeFirstFrame?.Invoke();
         Player.AddScene("Menu", () =>
         {
             Scenes.BuildMenu();
