@@ -183,6 +183,7 @@ public class AppManager : MonoBehaviour
 
         Variables.Instance.Music = shuffleSongs[0];
         shuffleSongs.RemoveAt(0);
+        PianoManager.Instance.GeneratePiano();
     }
 
     IEnumerator GameStepByStepMode()
