@@ -292,6 +292,7 @@ public static class Scenes
         MeshRenderer meshRenderer = keyMesh.AddComponent<MeshRenderer>();
         meshRenderer.sharedMaterial = new Material((Material)null);
         Set(pianoNote, "source", source);
+        Set(pianoNote, "sound", new AudioClip { name = "Piano" });
         Set(pianoNote, "mesh", meshFilter);
         Set(pianoNote, "render", meshRenderer);
         Set(pianoNote, "meshContainer", keyMesh.transform);

@@ -139,7 +139,15 @@ namespace UnityEngine
         /// </summary>
         public readonly List<(AudioClip clip, float volume, float pitch)> OneShots = new List<(AudioClip, float, float)>();
 
-        public void PlayOneShot(AudioClip clip) => OneShots.Add((clip, volume, pitch));
+        public void PlayOneShot(AudioClip clip)
+        {
+            if (clip == null)
+            {
+                Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
+                return;
+            }
+            OneShots.Add((clip, volume, pitch));
+        }
     }
 
     public class Canvas : Behaviour
