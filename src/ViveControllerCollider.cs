@@ -32,6 +32,7 @@ public class ViveControllerCollider : MonoBehaviour
         if (direction.y >= 0)
         {
             // No touch detection when moving up
+            lastTouched = null;
             oldPos = newPos;
             return;
         }
@@ -51,8 +52,8 @@ public class ViveControllerCollider : MonoBehaviour
             if (touching != null)
             {
                 found = true;
-                // Each key fires once per continuous contact. lastTouched clears only on a frame
-                // whose sweep finds no key.
+                // Each key fires once per continuous contact. lastTouched clears on a frame whose
+                // sweep finds no key, and when the controller stops or moves up.
                 if (touching != lastTouched)
                 {
                     touching.OnControllerHit(coll);
