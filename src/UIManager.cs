@@ -110,8 +110,8 @@ public class UIManager : MonoBehaviour
             {
                 timeKeyUp = Time.time;
                 // Height steps by increaseSliderTime (0.1). The bounds are checked before
-                // stepping, so the value can end slightly past 2 or below 0.2, for example 0.19 -
-                // 0.1 is not reached but 0.2 - 0.1 is not allowed either, stopping at 0.2.
+                // stepping: it rises while below 2, and lowers while at 0.3 or more (0.29 allows
+                // for float error), stopping at 0.2.
                 if (Variables.Instance.Height < 2f)
                 {
                     // increaseSliderTime is used both as the repeat interval in seconds and as the
@@ -123,7 +123,7 @@ public class UIManager : MonoBehaviour
             if (Input.GetAxis("Vertical") < -0.75f && IsTimeElapsedForKey(timeKeyDown))          // keyboard down key
             {
                 timeKeyDown = Time.time;
-                if (Variables.Instance.Height > 0.19f)
+                if (Variables.Instance.Height > 0.29f)
                 {
                     Variables.Instance.Height -= increaseSliderTime;
                 }
