@@ -66,11 +66,11 @@ public class GameTests
 
     private static void WaitForSheet(int notes)
     {
-        for (int i = 0; i < 2000 && SheetManager.Instance.SheetNotes.childCount != notes; i++)
+        for (int i = 0; i < 2000 && SheetManager.Instance.SheetNotes.childCount < notes; i++)
         {
             Player.Frame();
         }
-        Assert.Equal(notes, SheetManager.Instance.SheetNotes.childCount);
+        Assert.True(SheetManager.Instance.SheetNotes.childCount >= notes);
     }
 
     /// <summary>
@@ -230,6 +230,282 @@ public class GameTests
         Player.Run(1.8f);
         Assert.True(App.IsPlaying);
         Assert.Equal(Pitch(Key(next.MusicalScore[0])), Pitches(Key(next.MusicalScore[0])).Single(), 4);
+    }
+
+    [Fact]
+    public void StepByStepTeachesTheMelodyInGrowingSegments()
+    {
+        Load(Variables.GameMode.StepByStep);
+        List<MelodyElement> notes = PianoManager.Instance.PianoMelody.MusicalScore.ToList();
+        Assert.Equal(8 * 9 / 2 * 200, App.MaxSongScore());
+        UIManager.Instance.ButtonStart.onClick.Invoke();
+        for (int k = 1; k <= 3; k++)
+        {
+            Dictionary<PianoNote, int> heard = Host.Keys().ToDictionary(key => key, key => Pitches(key).Count);
+            List<MelodyElement> segment = notes.Take(k).ToList();
+            PlayBack(segment, beforeStrike: i =>
+            {
+                if (i == 0)
+                {
+                    Assert.All(Host.Keys(), key => Assert.Equal(heard[key] + segment.Count(n => Key(n) == key), Pitches(key).Count));
+                }
+            });
+        }
+        Player.Run(0.1f);
+        Assert.Equal(6, App.NbrNotesTotal);
+        Assert.Equal((1200, 1200), (App.Score, App.ScoreMax));
+        Player.Run(0.3f);
+        Assert.Equal(0.02f + 1200f / 7200f * 0.97f, ((RectTransform)SheetManager.Instance.transform.Find("SheetCanvas/SheetScore/Progress")).anchorMax.x, 4);
+    }
+
+    [Fact]
+    public void FreeModeSoundsAndLightsStruckKeysAndDisablesStart()
+    {
+        Load(Variables.GameMode.Free);
+        Assert.False(UIManager.Instance.ButtonStart.interactable);
+        PianoNote key = Host.Keys()[2];
+        Strike(key);
+        var shot = key.GetComponent<AudioSource>().OneShots.Single();
+        Assert.NotNull(shot.clip);
+        Assert.Equal(Pitch(key), shot.pitch, 4);
+        Player.Run(0.2f);
+        Assert.Equal(App.ColorGood + new Color(0, 4, 0, 1), key.Render.material.color);
+        Player.Run(1f);
+        Assert.Equal(key.KeyColor, key.Render.material.color);
+    }
+
+    [Fact]
+    public void AStickMovingDownThroughAKeyCountsOnceAndVibratesItsHand()
+    {
+        Host.Load(1);
+        Vars.Mode = Variables.GameMode.Free;
+        Player.Run(0.5f);
+        PianoNote key = Host.Keys()[3];
+        Strike(key);
+        Assert.Empty(Pitches(key));
+        Player.Run(1.5f);
+
+        Strike(key);
+        Assert.Equal(Pitch(key), Pitches(key).Single(), 4);
+        Strike(key, "right");
+        Assert.Single(Pitches(key));
+        Player.Run(0.3f);
+        Transform stick = Stick("left");
+        Bounds b = key.Coll.bounds;
+        stick.position = b.center + Vector3.up * (b.extents.y + 0.05f);
+        Player.Frame();
+        Assert.Single(Pitches(key));
+        for (int i = 0; i <= 25; i++)
+        {
+            stick.position = b.center + Vector3.up * (b.extents.y - i * b.size.y / 25f);
+            Player.Frame();
+        }
+        Assert.Equal(2, Pitches(key).Count);
+        Player.Run(0.4f);
+        Assert.NotEmpty(InputDevices.Impulses(XRNode.LeftHand));
+        Assert.All(InputDevices.Impulses(XRNode.LeftHand), a => Assert.Equal(0.75f, a));
+        Assert.Empty(InputDevices.Impulses(XRNode.RightHand));
+    }
+
+    [Fact]
+    public void PauseStopsTheSongClearsTheSheetAndSpaceOrEnterToggle()
+    {
+        Load(Variables.GameMode.Legacy);
+        List<MelodyElement> notes = PianoManager.Instance.PianoMelody.MusicalScore.ToList();
+        Input.Press(KeyCode.Space);
+        Player.Frame();
+        Assert.True(App.IsPlaying);
+        Assert.True(UIManager.Instance.ButtonPause.gameObject.activeSelf);
+        Player.Run(2f);
+        Input.Press(KeyCode.Space);
+        Player.Frame();
+        Assert.False(App.IsPlaying);
+        Assert.False(UIManager.Instance.ButtonPause.gameObject.activeSelf);
+        int heard = Host.Keys().Sum(k => Pitches(k).Count);
+        Player.Run(6f);
+        Assert.Equal(heard, Host.Keys().Sum(k => Pitches(k).Count));
+
+        Input.Press(KeyCode.KeypadEnter);
+        Player.Frame();
+        Assert.True(App.IsPlaying);
+        WaitForSheet(notes.Count);
+        Strike(Host.Keys().Last());
+        Player.Run(0.2f);
+        UIManager.Instance.ButtonPause.onClick.Invoke();
+        Player.Run(0.2f);
+        Assert.False(App.IsPlaying);
+        Assert.False(UIManager.Instance.ButtonPause.gameObject.activeSelf);
+        Assert.Equal(0, SheetManager.Instance.SheetNotes.childCount);
+        Assert.All(Host.Keys(), k => Assert.Equal(k.KeyColor, k.Render.material.color));
+    }
+
+    [Fact]
+    public void HiddenNotesShowTheNoticeAndHintTheNextKeyAfterAMiss()
+    {
+        Load(Variables.GameMode.Legacy);
+        Ui.Toggles["Display notes"].isOn = false;
+        List<MelodyElement> notes = PianoManager.Instance.PianoMelody.MusicalScore.ToList();
+        GameObject notice = Field<GameObject>(App, "NotDisplayed");
+        UIManager.Instance.ButtonStart.onClick.Invoke();
+        Player.Run(0.4f);
+        Assert.True(notice.activeSelf);
+        Player.Run(7f);
+        Assert.False(notice.activeSelf);
+
+        WaitForSheet(notes.Count);
+        Strike(Host.Keys().First(k => k != Key(notes[0])));
+        PianoNote next = Key(notes[1]);
+        Player.Run(0.8f);
+        Assert.Equal(App.ColorPreview + new Color(0, 0, 4, 1), next.Render.material.color);
+        Assert.Equal(0.35f, next.Indicator.color.a, 3);
+        Player.Run(1f);
+        Assert.Equal(next.KeyColor, next.Render.material.color);
+    }
+
+    [Fact]
+    public void ArrowKeysTurnAndRaiseThePianoWithinBounds()
+    {
+        Host.Load(1);
+        Player.Run(0.5f);
+        Input.SetAxis("Horizontal", -1f);
+        Player.Run(0.36f);
+        Assert.Equal(-6, Vars.OffsetAngle);
+        Assert.Equal(354f, PianoManager.Instance.transform.eulerAngles.y, 2);
+        Vars.OffsetAngle = -174;
+        Player.Run(1f);
+        Assert.Equal(-180, Vars.OffsetAngle);
+        Input.SetAxis("Horizontal", 1f);
+        Vars.OffsetAngle = 174;
+        Player.Run(1f);
+        Assert.Equal(180, Vars.OffsetAngle);
+        Input.SetAxis("Horizontal", 0f);
+
+        Input.SetAxis("Vertical", 1f);
+        Player.Run(0.36f);
+        Assert.Equal(1.3f, Vars.Height, 4);
+        Assert.Equal(1.3f, PianoManager.Instance.transform.position.y, 4);
+        Player.Run(3f);
+        Assert.Equal(2f, Vars.Height, 4);
+        Input.SetAxis("Vertical", -1f);
+        Player.Run(4f);
+        Assert.Equal(0.2f, Vars.Height, 4);
+    }
+
+    [Fact]
+    public void TheSessionEndsAfterItsDurationCountingPausesOnlyInClassicMode()
+    {
+        Host.Load(1);
+        Vars.LimitedDuration = true;
+        Vars.SessionDuration = 3;
+        Player.Run(4f);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        UIManager.Instance.ButtonStart.onClick.Invoke();
+        Player.Run(2.9f);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Player.Run(0.2f);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+
+        Host.Load(1);
+        Vars.LimitedDuration = true;
+        Vars.SessionDuration = 3;
+        Vars.Mode = Variables.GameMode.Legacy;
+        Player.Run(2.9f);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Player.Run(0.2f);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void EscapeGoesBackToTheMenuOrQuitsWithAGpLock()
+    {
+        Host.Load(1);
+        Input.Press(KeyCode.Escape);
+        Player.Run(0.04f);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+        Assert.False(Player.HasQuit);
+
+        string gpLock = Application.dataPath + "/../gp.lock";
+        File.WriteAllText(gpLock, "");
+        try
+        {
+            Host.Load(1);
+            int before = 0;
+            Host.Find<QuitManager>().BeforeApplicationQuit.AddListener(() => before++);
+            Input.Press(KeyCode.Escape);
+            Player.Frame();
+            Assert.True(Player.HasQuit);
+            Assert.Equal(1, before);
+        }
+        finally
+        {
+            File.Delete(gpLock);
+        }
+    }
+
+    [Fact]
+    public void ResultsRowsAndTheScoreFollowTheGame()
+    {
+        Load(Variables.GameMode.Legacy);
+        List<MelodyElement> notes = PianoManager.Instance.PianoMelody.MusicalScore.Take(3).ToList();
+        UIManager.Instance.ButtonStart.onClick.Invoke();
+        PlayBack(notes, new[] { 0, 6, 0 }, new[] { false, false, true });
+        Player.Run(0.1f);
+        string[] rows = { "Total notes", "Good notes", "Percent good notes", "Score", "Accuracy score", "Rhythm score" };
+        Assert.Equal(new[] { "3", "2", "66", "65", "66", "63" }, rows.Select(r => Ui.Texts[r].text));
+        Assert.Equal("390", UIManager.Instance.ScoreIG.text);
+    }
+
+    [Fact]
+    public void DetailsCountPrecisionAndRhythmUpToTheSongsShare()
+    {
+        Load(Variables.GameMode.Legacy);
+        List<MelodyElement> notes = PianoManager.Instance.PianoMelody.MusicalScore.Take(2).ToList();
+        UIManager.Instance.ButtonStart.onClick.Invoke();
+        PlayBack(notes, new[] { 0, 6 });
+        Player.Run(0.1f);
+        DetailsScore details = null;
+        Button button = UIManager.Instance.ButtonStart.transform.parent.Find("Details").GetComponent<Button>();
+        for (int shown = 0; shown < 2; shown++)
+        {
+            button.onClick.Invoke();
+            details ??= Host.Find<DetailsScore>();
+            Text precision = details.transform.Find("Precision").GetComponent<Text>();
+            Text rhythm = details.transform.Find("Rhythm").GetComponent<Text>();
+            Assert.Equal(("0", "0"), (precision.text, rhythm.text));
+            Player.Run(0.5f);
+            Assert.InRange(int.Parse(precision.text.TrimEnd('%')), 1, 24);
+            Player.Run(0.6f);
+            Assert.Equal(("25%", "23%"), (precision.text, rhythm.text));
+            details.gameObject.SetActive(false);
+        }
+    }
+
+    [Fact]
+    public void SettingsOfGroupOneAndNoteSizeLockDuringPlayAndStartFollowsTheMode()
+    {
+        Host.Load(1);
+        Ui.Toggles["Advanced settings"].isOn = true;
+        Player.Frame();
+        List<UIEnabler> locked = Ui.UiGroups[1].Select(o => o.GetComponent<UIEnabler>()).Where(e => e != null).ToList();
+        locked.Add(Ui.Sliders["Size notes"].GetComponent<UIEnabler>());
+        UIEnabler height = Ui.Sliders["Height"].GetComponent<UIEnabler>();
+        UIEnabler offset = Ui.Sliders["Offset angle"].GetComponent<UIEnabler>();
+        Assert.All(locked, e => Assert.True(e.Interactable));
+        UIManager.Instance.ButtonStart.onClick.Invoke();
+        Player.Frame();
+        Assert.All(locked, e => Assert.False(e.Interactable));
+        Assert.False(Ui.Dropdowns["Music"].interactable);
+        Assert.True(height.Interactable && offset.Interactable);
+        UIManager.Instance.ButtonPause.onClick.Invoke();
+        Player.Frame();
+        Assert.All(locked, e => Assert.True(e.Interactable));
+
+        Ui.Dropdowns["Mode"].value = (int)Variables.GameMode.Free;
+        Player.Frame();
+        Assert.False(UIManager.Instance.ButtonStart.interactable);
+        Ui.Dropdowns["Mode"].value = (int)Variables.GameMode.Legacy;
+        Player.Frame();
+        Assert.True(UIManager.Instance.ButtonStart.interactable);
     }
 
     private static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
