@@ -22,14 +22,14 @@ public class GameTests
     private static SolviraGeneratorUI Ui => SolviraGenerator.Instance.Ui;
 
     /// <summary>
-    /// The game scene in this mode, at 100 BPM with 8 notes of the song, keys old enough to strike.
+    /// The game scene in this mode, at 100 BPM with the first 8 notes of Ode to Joy, its keys old
+    /// enough to strike.
     /// </summary>
-    private static void Load(Variables.GameMode mode, Variables.Song song = Variables.Song.HymneALaJoie)
+    private static void Load(Variables.GameMode mode)
     {
         Host.Load(1);
         Vars.Mode = mode;
         Vars.BeatsPerMinute = 100;
-        Ui.Dropdowns["Music"].value = (int)song;
         Ui.Sliders["Max number of notes"].RawValue = 8;
         Player.Run(2f);
     }
@@ -75,7 +75,7 @@ public class GameTests
 
     /// <summary>
     /// Once the sheet shows the notes, strikes each as it falls due, with both sticks in turn;
-    /// wrong[i] strikes the next key up instead, late[i] strikes that many frames late.
+    /// wrong[i] strikes another key instead, late[i] strikes that many frames late.
     /// </summary>
     private static void PlayBack(List<MelodyElement> notes, int[] late = null, bool[] wrong = null, Action<int> beforeStrike = null)
     {
@@ -506,6 +506,112 @@ public class GameTests
         Ui.Dropdowns["Mode"].value = (int)Variables.GameMode.Legacy;
         Player.Frame();
         Assert.True(UIManager.Instance.ButtonStart.interactable);
+    }
+
+    [Fact]
+    public void RecenterPutsTheHeadAtTheFinalPointAtStartOnCAndOnJoystickButton7()
+    {
+        Transform head = null;
+        Player.Reset();
+        Player.AddScene("Menu", Scenes.BuildMenu);
+        Player.AddScene("Game", () =>
+        {
+            Scenes.BuildGame();
+            head = Host.Find<ViveControllerCollider>().transform.root.Find("Camera");
+            head.localPosition = new Vector3(0.4f, 1.3f, -0.3f);
+            head.localEulerAngles = new Vector3(0f, 50f, 0f);
+        });
+        SceneManager.LoadScene(1);
+        Player.Frame();
+        Assert.True(new Vector3(0f, 1.3f, 0f) == head.position);
+        Assert.Equal(0f, head.eulerAngles.y, 3);
+
+        Transform point = Host.Find<ResetView>().FinalPositionPoint;
+        point.position = new Vector3(0.5f, 0f, 1f);
+        foreach (Action press in new Action[] { () => Input.Press(KeyCode.C), () => Input.Press("joystick button 7") })
+        {
+            head.localPosition += new Vector3(-0.2f, 0f, 0.3f);
+            head.localEulerAngles += new Vector3(0f, -70f, 0f);
+            press();
+            Player.Frame();
+            Assert.True(new Vector3(0.5f, 1.3f, 1f) == head.position);
+            Assert.Equal(0f, head.eulerAngles.y, 3);
+        }
+    }
+
+    [Fact]
+    public void AutostartPressesStartAtOnceOrAfterItsCountdown()
+    {
+        FieldInfo args = typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic);
+        object saved = args.GetValue(null);
+        try
+        {
+            args.SetValue(null, new[] { "Piano", "--autostart" });
+            Host.Load(1);
+            Assert.True(App.IsPlaying);
+            Assert.False(Host.Find<PatientManager_AutoStart_Exercice>().canvas.activeSelf);
+
+            args.SetValue(null, new[] { "Piano", "--autostart", "2" });
+            Host.Load(1);
+            PatientManager_AutoStart_Exercice auto = Host.Find<PatientManager_AutoStart_Exercice>();
+            Assert.True(auto.canvas.activeSelf);
+            Assert.Equal("<size=200>2</size><size=50>,0</size>", auto.timeBeforeStartText.text);
+            Player.Run(0.5f);
+            Assert.Equal("<size=200>1</size><size=50>,5</size>", auto.timeBeforeStartText.text);
+            Assert.Equal(0.25f, auto.timerClockwise.fillAmount, 3);
+            Player.Run(1.4f);
+            Assert.False(App.IsPlaying);
+            Player.Run(0.2f);
+            Assert.True(App.IsPlaying);
+            Assert.True(UIManager.Instance.ButtonPause.gameObject.activeSelf);
+            Assert.False(auto.canvas.activeSelf);
+        }
+        finally
+        {
+            args.SetValue(null, saved);
+        }
+    }
+
+    [Fact]
+    public void TheFpsCounterShowsTheFrameRateColouredAgainst90AndFTogglesIt()
+    {
+        Host.Load(1);
+        Text value = Host.Find<FPSCounterPanel>().TextValue;
+        Assert.False(value.gameObject.activeSelf);
+        Input.Press(KeyCode.F);
+        Player.Frame();
+        Assert.True(value.gameObject.activeSelf);
+        Assert.Equal("<color=#E38E00>50</color>", value.text);
+        Input.Press(KeyCode.F);
+        Player.Frame();
+        Assert.False(value.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ForcePositionHoldsItsPoseAndOneFpsCounterLivesAcrossScenes()
+    {
+        Host.Load(1);
+        ForcePosition hold = Host.Find<ForcePosition>();
+        hold.transform.localPosition += Vector3.one;
+        hold.transform.localEulerAngles = new Vector3(0f, 30f, 0f);
+        hold.transform.localScale = Vector3.one;
+        Player.Frame();
+        Assert.True(hold.localPosition == hold.transform.localPosition);
+        Assert.True(Quaternion.Euler(hold.localEulerAngles) == hold.transform.localRotation);
+        Assert.True(hold.localScale == hold.transform.localScale);
+
+        FPSCounterPanel counter = Host.Find<FPSCounterPanel>();
+        Input.Press(KeyCode.F);
+        Input.Press(KeyCode.Escape);
+        Player.Run(0.04f);
+        Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
+        Host.Find<LorreNix.Menu.MainMenu>().transform.Find("Buttons/Start").GetComponent<Button>().onClick.Invoke();
+        Player.Run(0.04f);
+        Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
+        Assert.True(counter == Host.Find<FPSCounterPanel>());
+        Assert.True(counter.TextValue.gameObject.activeSelf);
+        UnityEngine.Object.DestroyImmediate(counter.gameObject);
+        Assert.Null(Host.Find<FPSCounterPanel>());
     }
 
     private static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
