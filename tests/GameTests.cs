@@ -546,6 +546,8 @@ public class GameTests
         object saved = args.GetValue(null);
         try
         {
+            // The timer is static: a new process starts it at 0.
+            typeof(PatientManager_AutoStart_Exercice).GetField("arg_autostartTimer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
             args.SetValue(null, new[] { "Piano", "--autostart" });
             Host.Load(1);
             Assert.True(App.IsPlaying);
