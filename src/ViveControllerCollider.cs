@@ -32,7 +32,6 @@ public class ViveControllerCollider : MonoBehaviour
         if (direction.y >= 0)
         {
             // No touch detection when moving up
-            lastTouched = null;
             oldPos = newPos;
             return;
         }
@@ -52,8 +51,8 @@ public class ViveControllerCollider : MonoBehaviour
             if (touching != null)
             {
                 found = true;
-                // Each key fires once per continuous contact. lastTouched clears on a frame whose
-                // sweep finds no key, and when the controller stops or moves up.
+                // Each key fires once per continuous contact. lastTouched clears only on a frame
+                // whose sweep finds no key.
                 if (touching != lastTouched)
                 {
                     touching.OnControllerHit(coll);

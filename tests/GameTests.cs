@@ -292,6 +292,8 @@ public class GameTests
         Player.Run(0.3f);
         Transform stick = Stick("left");
         Bounds b = key.Coll.bounds;
+        stick.position = b.center + Vector3.up;
+        Player.Frame();
         stick.position = b.center + Vector3.up * (b.extents.y + 0.05f);
         Player.Frame();
         Assert.Single(Pitches(key));
