@@ -117,7 +117,7 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size = new Vector2(1f, 1f);
     }
 
     public class ParticleSystem : Component

@@ -439,8 +439,7 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta;
-        public Vector2 anchorMin;
-        public Vector2 anchorMax = Vector2.one;
+        public Vector2 anchorMax = new Vector2(1f, 1f);
         public Vector2 anchoredPosition;
 
         public void GetWorldCorners(Vector3[] corners)
@@ -459,7 +458,6 @@ namespace UnityEngine
             if (source is RectTransform rect)
             {
                 sizeDelta = rect.sizeDelta;
-                anchorMin = rect.anchorMin;
                 anchorMax = rect.anchorMax;
                 anchoredPosition = rect.anchoredPosition;
             }

@@ -17,8 +17,6 @@ namespace UnityEngine.Events
     {
         internal readonly List<Delegate> listeners = new List<Delegate>();
 
-        public void RemoveAllListeners() => listeners.Clear();
-
         protected void Call(params object[] args)
         {
             foreach (Delegate d in listeners.ToArray())
@@ -32,7 +30,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke() => Call();
     }
 
@@ -40,7 +37,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
         public void Invoke(T0 arg0) => Call(arg0);
     }
 
@@ -48,7 +44,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => listeners.Remove(call);
         public void Invoke(T0 arg0, T1 arg1) => Call(arg0, arg1);
     }
 
