@@ -318,7 +318,7 @@ namespace DG.Tweening
     /// The DO... shortcuts on engine objects. Each makes a tween whose target is the object it is
     /// called on.
     /// </summary>
-    public static class ShortcutExtensions
+    public static class TweenShortcuts
     {
         public static Tweener DOColor(this Material target, Color endValue, float duration)
         {
@@ -450,7 +450,7 @@ namespace DG.Tweening
     /// <summary>
     /// Settings chained onto a tween; each returns the tween.
     /// </summary>
-    public static class TweenSettingsExtensions
+    public static class TweenChains
     {
         /// <summary>
         /// Waits this many seconds before starting; no effect once the tween has started.
