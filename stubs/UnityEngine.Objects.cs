@@ -169,9 +169,18 @@ namespace UnityEngine
             {
                 return;
             }
+            ChangeActivation(() => active = value);
+        }
+
+        /// <summary>
+        /// Runs a change of active flag or parent, then sends the messages of each object in the
+        /// subtree whose activeInHierarchy it turned.
+        /// </summary>
+        internal void ChangeActivation(Action change)
+        {
             List<GameObject> subtree = Subtree().ToList();
             List<bool> before = subtree.Select(g => g.activeInHierarchy).ToList();
-            active = value;
+            change();
             for (int i = 0; i < subtree.Count; i++)
             {
                 if (before[i] != subtree[i].activeInHierarchy)
@@ -361,25 +370,19 @@ namespace UnityEngine
             Vector3 p = position;
             Quaternion r = rotation;
             Vector3 s = lossyScale;
-            List<GameObject> subtree = gameObject.Subtree().ToList();
-            List<bool> before = subtree.Select(g => g.activeInHierarchy).ToList();
-            parentTransform?.children.Remove(this);
-            parentTransform = newParent;
-            newParent?.children.Add(this);
-            if (worldPositionStays)
+            gameObject.ChangeActivation(() =>
             {
-                position = p;
-                rotation = r;
-                Vector3 ps = newParent == null ? Vector3.one : newParent.lossyScale;
-                m_LocalScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
-            }
-            for (int i = 0; i < subtree.Count; i++)
-            {
-                if (before[i] != subtree[i].activeInHierarchy)
+                parentTransform?.children.Remove(this);
+                parentTransform = newParent;
+                newParent?.children.Add(this);
+                if (worldPositionStays)
                 {
-                    Player.ActivationChanged(subtree[i], !before[i]);
+                    position = p;
+                    rotation = r;
+                    Vector3 ps = newParent == null ? Vector3.one : newParent.lossyScale;
+                    m_LocalScale = new Vector3(Div(s.x, ps.x), Div(s.y, ps.y), Div(s.z, ps.z));
                 }
-            }
+            });
         }
 
         private static float Div(float a, float b) => Math.Abs(b) < 1e-12f ? a : a / b;
