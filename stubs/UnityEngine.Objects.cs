@@ -471,7 +471,6 @@ namespace UnityEngine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
-        internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {

@@ -352,7 +352,6 @@ namespace UnityEngine
             }
             if (!more || c.owner.destroyed)
             {
-                c.done = true;
                 return;
             }
             Waiting w = new Waiting { coroutine = c, phase = Phase.Update, frame = FrameCount };
@@ -395,7 +394,6 @@ namespace UnityEngine
         {
             foreach (Waiting w in waiting.Where(w => which(w.coroutine)).ToList())
             {
-                w.coroutine.done = true;
                 waiting.Remove(w);
             }
         }
