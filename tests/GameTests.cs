@@ -544,18 +544,17 @@ public class GameTests
     [Fact]
     public void AutostartPressesStartAtOnceOrAfterItsCountdown()
     {
-        FieldInfo args = typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic);
-        object saved = args.GetValue(null);
-        try
+        // The timer is static: a new process starts it at 0.
+        typeof(PatientManager_AutoStart_Exercice).GetField("arg_autostartTimer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
+        Host.WithArgs(new[] { "Piano", "--autostart" }, () =>
         {
-            // The timer is static: a new process starts it at 0.
-            typeof(PatientManager_AutoStart_Exercice).GetField("arg_autostartTimer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0f);
-            args.SetValue(null, new[] { "Piano", "--autostart" });
             Host.Load(1);
             Assert.True(App.IsPlaying);
             Assert.False(Host.Find<PatientManager_AutoStart_Exercice>().canvas.activeSelf);
+        });
 
-            args.SetValue(null, new[] { "Piano", "--autostart", "2" });
+        Host.WithArgs(new[] { "Piano", "--autostart", "2" }, () =>
+        {
             Host.Load(1);
             PatientManager_AutoStart_Exercice auto = Host.Find<PatientManager_AutoStart_Exercice>();
             Assert.True(auto.canvas.activeSelf);
@@ -569,11 +568,7 @@ public class GameTests
             Assert.True(App.IsPlaying);
             Assert.True(UIManager.Instance.ButtonPause.gameObject.activeSelf);
             Assert.False(auto.canvas.activeSelf);
-        }
-        finally
-        {
-            args.SetValue(null, saved);
-        }
+        });
     }
 
     [Fact]

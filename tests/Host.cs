@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using LorreNix.QLM;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -44,6 +45,25 @@ public static class Host
             Console.SetOut(before);
         }
         return log.ToString();
+    }
+
+    /// <summary>
+    /// Runs the action with these command-line arguments, as the scripts read them with
+    /// Environment.GetCommandLineArgs(), then puts the real ones back.
+    /// </summary>
+    public static void WithArgs(string[] args, Action action)
+    {
+        FieldInfo field = typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic);
+        object before = field.GetValue(null);
+        try
+        {
+            field.SetValue(null, args);
+            action();
+        }
+        finally
+        {
+            field.SetValue(null, before);
+        }
     }
 
     public static PianoNote[] Keys() => PianoManager.Instance.PianoNotes.Values.OrderBy(k => (int)k.KeyOctave * 12 + (int)k.KeyNote).ToArray();

@@ -197,22 +197,15 @@ public class MenuTests
     [Fact]
     public void Gpv3PressesStartAfterThreeFramesAndTheGameLoads()
     {
-        FieldInfo args = typeof(Environment).GetField("s_commandLineArgs", BindingFlags.Static | BindingFlags.NonPublic);
-        object before = args.GetValue(null);
-        try
+        Host.WithArgs(new[] { "Piano", "--gpv3" }, () =>
         {
-            args.SetValue(null, new[] { "Piano", "--gpv3" });
             Host.Load(0);
             Player.Run(0.04f);
             Assert.Equal(0, SceneManager.GetActiveScene().buildIndex);
             Player.Run(0.04f);
             Assert.Equal(1, SceneManager.GetActiveScene().buildIndex);
             Assert.NotNull(Host.Find<AppManager>());
-        }
-        finally
-        {
-            args.SetValue(null, before);
-        }
+        });
     }
 
     [Fact]
