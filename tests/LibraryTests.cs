@@ -24,6 +24,7 @@ public class LibraryTests
         DropdownParameter choice = new DropdownParameter();
         choice.dropdownElements.Add(Term("Slow"));
         choice.dropdownElements.Add(Term("Fast"));
+        choice.value = 1;
         manager.parameters.Add(new Parameter { parameterID = "speed", valueDropdown = choice, valueInt = 3 });
         GameObject go = new GameObject("Dropdown");
         Dropdown dropdown = go.AddComponent<Dropdown>();
@@ -36,13 +37,15 @@ public class LibraryTests
 
         Player.Frame();
         Assert.Equal(new[] { "Slow", "Fast" }, dropdown.options.ConvertAll(o => o.text));
-        dropdown.value = 1;
-        Player.Frame();
+        Assert.Equal(1, dropdown.value);
         Assert.Equal(1, ParametersManager.GetParameter_Dropdown("speed").value);
-        ParametersManager.GetParameter_Dropdown("speed").value = 0;
+        dropdown.value = 0;
         Player.Frame();
-        Assert.Equal(0, dropdown.value);
-        Assert.Equal(new[] { 0, 1, 0 }, announced);
+        Assert.Equal(0, ParametersManager.GetParameter_Dropdown("speed").value);
+        ParametersManager.GetParameter_Dropdown("speed").value = 1;
+        Player.Frame();
+        Assert.Equal(1, dropdown.value);
+        Assert.Equal(new[] { 1, 0, 1 }, announced);
 
         Assert.Equal(3, (int)ParametersManager.GetParameter<int>("speed"));
         Assert.False(ParametersManager.Exists("unknown"));
@@ -71,6 +74,7 @@ public class LibraryTests
         module.AddParameter("speed", p);
         ASubmodule clone = module.Clone();
         Assert.True(clone == module);
+        Assert.Contains(clone, new HashSet<ASubmodule> { module });
         Assert.False(new ASubmodule(module) == module);
         clone.AddParameter("other", new AParameter());
         Assert.False(module.ParameterManager.Parameters.ContainsKey("other"));
@@ -79,6 +83,7 @@ public class LibraryTests
 
         AStep step = new AStep(module.ParameterManager);
         Assert.True(step.Clone() == step);
+        Assert.Contains(step.Clone(), new HashSet<AStep> { step });
         Assert.False(new AStep(step) == step);
         Assert.NotSame(module.ParameterManager, step.ParameterManager);
     }

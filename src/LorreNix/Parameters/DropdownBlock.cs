@@ -19,7 +19,8 @@ public class DropdownBlock : MonoBehaviour {
 	public string parameterName = "";	//Parameter ID in the parameter manager
 
 	/// <summary>
-	/// -1 means not yet synced, which forces a push on the first Update.
+	/// -1 means not yet synced, which forces a push on the first Update. Start has already set the
+	/// dropdown to the parameter's value, so that push keeps the stored choice.
 	/// </summary>
 	private int last_dropdownValue = -1; //Store the last modification
 
@@ -36,6 +37,7 @@ public class DropdownBlock : MonoBehaviour {
 				dropdownParameter = ParametersManager.GetParameter(parameterName).GetDropdown();
 				Dropdown_AttachedDropdown.ClearOptions();
 				Dropdown_AttachedDropdown.AddOptions(dropdownParameter.GetDropdownOptions(LocalizationManager.CurrentLanguage).ToList<string>());
+				Dropdown_AttachedDropdown.value = dropdownParameter.value;
 			}
 		}
 	}
