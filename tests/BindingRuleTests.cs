@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using LorreNix;
 using LorreNix.Parameters;
 using UnityEngine;
@@ -16,6 +17,8 @@ public class BindingRuleTests
         public float Speed = 2.5f;
         public int Count = 7;
         public string Name = "a";
+        public int Total = 3;
+        public int Double => Count * 2;
     }
 
     [Fact]
@@ -34,7 +37,9 @@ public class BindingRuleTests
         Variables.Instance.Distance = 1.5f;
         Variables.Instance.CurvatureAngle = 400;
         Variables.Instance.DisplayNotes = false;
+        Variables.Instance.Music = Variables.Song.Kalinka;
         Player.Frame();
+        Assert.Equal((int)Variables.Song.Kalinka, ui.Dropdowns["Music"].value);
         Assert.Equal(1.5f, ui.Sliders["Distance"].RawValue);
         Assert.Equal("1.50 m", ui.Sliders["Distance"].Text_Value.text);
         Assert.False(ui.Toggles["Display notes"].isOn);
@@ -99,6 +104,55 @@ public class BindingRuleTests
         Type(speed, "4.250", false);
         Player.Frame();
         Assert.Equal("4.250", speed.text);
+
+        // A label bound to a property with no setter only reads it.
+        Text twice = new GameObject("Twice").AddComponent<Text>();
+        binding.BindTextToInt("twice", () => store.Double, twice);
+        Player.Frame();
+        Assert.Equal("22", twice.text);
+    }
+
+    [Fact]
+    public void APointDecimalReadsTheSameUnderACommaCultureAndIntFieldsKeepTheirFormat()
+    {
+        Player.Reset();
+        Store store = new Store();
+        SolviraDataBinding binding = new GameObject("Binding").AddComponent<SolviraDataBinding>();
+        InputField speed = new GameObject("Speed").AddComponent<InputField>();
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            binding.BindInputfieldToFloat("speed", () => store.Speed, speed, "F2");
+            speed.text = "1.5";
+            Assert.Equal(1.5f, store.Speed);
+            store.Speed = 0.25f;
+            Player.Frame();
+            Assert.Equal((0.25f, "0.25"), (store.Speed, speed.text));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        InputField count = new GameObject("Count").AddComponent<InputField>();
+        InputField total = new GameObject("Total").AddComponent<InputField>();
+        binding.BindInputfieldToInt("count", () => store.Count, count, "D2");
+        binding.BindInputfieldToInt("total", () => store.Total, total, "F1");
+        Assert.Equal(("07", "3.0"), (count.text, total.text));
+        foreach (InputField field in new[] { count, total })
+        {
+            field.text = "5";
+            field.onEndEdit.Invoke(field.text);
+            field.text = "";
+            field.onEndEdit.Invoke(field.text);
+        }
+        Assert.Equal((0, "00", 0, "0.0"), (store.Count, count.text, store.Total, total.text));
+        total.text = "4";
+        total.onEndEdit.Invoke(total.text);
+        store.Count = 9;
+        Player.Frame();
+        Assert.Equal((4, "4.0", "09"), (store.Total, total.text, count.text));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq.Expressions;
 using UnityEngine.UI;
 using UnityEngine;
@@ -110,6 +111,15 @@ namespace LorreNix
                     i.Key.Max = 100f;
             }
 
+            foreach (var i in dropdownDataBindings)
+            {
+                var varname = i.Value.VariableName;
+                if (intVariables.ContainsKey(varname))
+                {
+                    i.Key.value = GetInt(varname);
+                }
+            }
+
             foreach (var i in toggleDataBindings)
             {
                 var varname = i.Value.VariableName;
@@ -133,14 +143,14 @@ namespace LorreNix
                     // therefore stays untouched and the caret is not reset.
                     var floatvalue = GetFloat(varname);
                     float ifv1;
-                    // float.TryParse uses the current culture. If "1.5" fails under a
-                    // comma-decimal culture, it is retried as "1,5".
-                    if (float.TryParse(i.Key.text, out ifv1))
+                    // float.TryParse uses the current culture and takes no group separators. If
+                    // "1.5" fails under a comma-decimal culture, it is retried as "1,5".
+                    if (float.TryParse(i.Key.text, NumberStyles.Float, null, out ifv1))
                     {
                         if (Mathf.Abs(floatvalue - ifv1) > 0.0001f)
                             i.Key.text = GetFloat(varname).ToString(i.Value.Format).Replace(",", ".");
                     }
-                    else if (float.TryParse(i.Key.text.Replace(".", ","), out ifv1))
+                    else if (float.TryParse(i.Key.text.Replace(".", ","), NumberStyles.Float, null, out ifv1))
                     {
                         if (Mathf.Abs(floatvalue - ifv1) > 0.0001f)
                             i.Key.text = GetFloat(varname).ToString(i.Value.Format).Replace(",", ".");
@@ -151,7 +161,7 @@ namespace LorreNix
                     var intvalue = GetInt(varname);
                     int iiv1;
                     // Text that does not parse as an int is left as it is until editing ends.
-                    if (int.TryParse(i.Key.text, out iiv1))
+                    if (int.TryParse(i.Key.text, NumberStyles.Number, null, out iiv1))
                     {
                         if (Mathf.Abs(intvalue - iiv1) > 0.0001f)
                             i.Key.text = GetInt(varname).ToString(i.Value.Format);
@@ -395,7 +405,7 @@ namespace LorreNix
                 if (intVariables.ContainsKey(n))
                 {
                     var v = GetInt(n);
-                    if (int.TryParse(inp.text, out v))
+                    if (int.TryParse(inp.text, NumberStyles.Number, null, out v))
                     {
                         SetInt(n, v);
                     }
@@ -408,12 +418,12 @@ namespace LorreNix
                 else if (floatVariables.ContainsKey(n))
                 {
                     var v = GetFloat(n);
-                    if (float.TryParse(inp.text, out v))
+                    if (float.TryParse(inp.text, NumberStyles.Float, null, out v))
                     {
                         Debug.Log("oninputfieldchanged " + v);
                         SetFloat(n, v);
                     }
-                    else if (float.TryParse(inp.text.Replace(".", ","), out v))
+                    else if (float.TryParse(inp.text.Replace(".", ","), NumberStyles.Float, null, out v))
                     {
                         SetFloat(n, v);
                     }
@@ -441,7 +451,7 @@ namespace LorreNix
                     var n = inputfieldDataBindings[inp].VariableName;
                     if (!stringVariables.ContainsKey(n))
                     {
-                        inp.text = (0.0f).ToString(inputfieldDataBindings[inp].Format);
+                        inp.text = intVariables.ContainsKey(n) ? 0.ToString(inputfieldDataBindings[inp].Format) : (0.0f).ToString(inputfieldDataBindings[inp].Format);
                         OnInputfieldChanged(inp);
                     }
                 }
@@ -457,8 +467,7 @@ namespace LorreNix
                     
                 }else if (intVariables.ContainsKey(n))
                 {
-                    // The int is formatted as a float, so Format applies float formatting rules.
-                    float v = GetInt(n);
+                    int v = GetInt(n);
                     inp.text = v.ToString(inputfieldDataBindings[inp].Format);
                 }
                 // Pushing the reformatted text back keeps the variable consistent with what is now
@@ -555,13 +564,14 @@ namespace LorreNix
             var instance = body.Expression;
             var value = Expression.Parameter(typeof(T));
 
-            // A property needs a public getter and setter here. Members that are neither property
-            // nor field leave both delegates null.
+            // A property needs a public getter here; one without a public setter leaves Setter
+            // null. Members that are neither property nor field leave both delegates null.
             if (body.Member is System.Reflection.PropertyInfo)
             {
                 var property = (System.Reflection.PropertyInfo)body.Member;
-                Setter = Expression.Lambda<Action<T>>(Expression.Call(instance, property.GetSetMethod(), value), value)
-                    .Compile();
+                if (property.GetSetMethod() != null)
+                    Setter = Expression.Lambda<Action<T>>(Expression.Call(instance, property.GetSetMethod(), value), value)
+                        .Compile();
                 Getter = Expression.Lambda<Func<T>>(Expression.Call(instance, property.GetGetMethod())).Compile();
             }
             else if (body.Member is System.Reflection.FieldInfo)
