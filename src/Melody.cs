@@ -199,7 +199,7 @@ public class Melody
                         string durationString = words[2].Trim();
                         Note n = (Note)System.Enum.Parse(typeof(Note), noteString, true);
                         Octave o = (Octave)System.Enum.Parse(typeof(Octave), octaveString, true);
-                        float d = float.Parse(durationString);
+                        float d = float.Parse(durationString, System.Globalization.CultureInfo.InvariantCulture);
                         AddNote(n, o, d);
                         if (n != Note.Silence) // don't count silence as a note
                         {

@@ -239,8 +239,8 @@ public class PianoManager : MonoBehaviour
         GeneratePianoNotes();
         SheetManager.Instance.ResizeSheet();
         SheetManager.Instance.CleanSheetNotes();
-        float minPos = pianoNotes.Values.Min(p => p.transform.position.x);
-        float maxPos = pianoNotes.Values.Max(p => p.transform.position.x);
+        float minPos = pianoNotes.Values.Select(p => p.transform.position.x).DefaultIfEmpty().Min();
+        float maxPos = pianoNotes.Values.Select(p => p.transform.position.x).DefaultIfEmpty().Max();
         float width = maxPos - minPos;
         // An angle of zero is raised to 1 because the curvature maths below divides by angle / 2.
         int angle = Variables.Instance.CurvatureAngle;
@@ -452,8 +452,9 @@ public class PianoManager : MonoBehaviour
     public float RealPianoSize()
     {
         // Scales the key spacing so the keyboard spans a share of the arc length Distance * angle,
-        // divided among nbrTotalNotes keys. A total of zero gives infinity.
-        return Variables.Instance.PianoSize * 12f / nbrTotalNotes / 1.165f * Variables.Instance.Distance * (Variables.Instance.CurvatureAngle / 180f) / 2f;
+        // divided among nbrTotalNotes keys. A total of zero gives infinity. An angle of zero counts
+        // as 1, as in the layout, so the keys still stand apart.
+        return Variables.Instance.PianoSize * 12f / nbrTotalNotes / 1.165f * Variables.Instance.Distance * (Mathf.Max(1, Variables.Instance.CurvatureAngle) / 180f) / 2f;
     }
 
     /// <summary>

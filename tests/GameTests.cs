@@ -145,6 +145,22 @@ public class GameTests
         Ui.Sliders["Offset angle"].RawValue = 30;
         Player.Frame();
         Assert.True(Quaternion.AngleAxis(30, Vector3.up) * before == keys[0].transform.position);
+
+        // Past the widgets' ranges: a flat curvature still lays the keys out, and a song with no
+        // melody file builds no keys without blocking the next build.
+        SolviraDataBinding.Instance.enabled = false;
+        Vars.CurvatureAngle = 0;
+        PianoManager.Instance.GeneratePiano();
+        Player.Run(0.5f);
+        Assert.All(Host.Keys(), k => Assert.False(float.IsNaN(k.transform.position.x)));
+        Vars.Music = (Variables.Song)99;
+        PianoManager.Instance.GeneratePiano();
+        Player.Run(0.5f);
+        Assert.Empty(Host.Keys());
+        Vars.Music = Variables.Song.Kalinka;
+        PianoManager.Instance.GeneratePiano();
+        Player.Run(0.5f);
+        Assert.NotEmpty(Host.Keys());
     }
 
     private static float Radius(PianoNote key) => new Vector3(key.transform.position.x, 0f, key.transform.position.z).magnitude;
