@@ -54,7 +54,7 @@ public class ResetView : MonoBehaviour
 
             Vector3 cameraOffset = steamCamera.position - steamController.position;
 
-            float currentHeadHeight = steamCamera.position.y;
+            float currentHeadHeight = steamCamera.position.y - steamController.position.y;
 
             // Calculate the new position for the camera
             Vector3 newPosition = desiredHeadPos.position - cameraOffset + (Vector3.up * currentHeadHeight);

@@ -396,7 +396,7 @@ public class UIManager : MonoBehaviour
         LocalizedString paramSizeNotes = new LocalizedString("Size notes");
         // Parameter: size of notes
         generator.AddItem(new SolviraGeneratorItem(paramSizeNotes,
-            generator.Model.CreateSliderParameter(paramSizeNotes, 0, 50, Variables.Instance.SizeNotes, 5, "F0", " %"),
+            generator.Model.CreateSliderParameter(paramSizeNotes, Variables.Instance.SizeNotes, 50, 100, 5, "F0", " %"),
             3, true),
             () => Variables.Instance.SizeNotes,
             SolviraGenerator.ItemType.Parameter);

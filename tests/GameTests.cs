@@ -545,14 +545,14 @@ public class GameTests
         Assert.Equal(0f, head.eulerAngles.y, 3);
 
         Transform point = Host.Find<ResetView>().FinalPositionPoint;
-        point.position = new Vector3(0.5f, 0f, 1f);
+        point.position = new Vector3(0.5f, 0.5f, 1f);
         foreach (Action press in new Action[] { () => Input.Press(KeyCode.C), () => Input.Press("joystick button 7") })
         {
             head.localPosition += new Vector3(-0.2f, 0f, 0.3f);
             head.localEulerAngles += new Vector3(0f, -70f, 0f);
             press();
             Player.Frame();
-            Assert.True(new Vector3(0.5f, 1.3f, 1f) == head.position);
+            Assert.True(new Vector3(0.5f, 1.8f, 1f) == head.position);
             Assert.Equal(0f, head.eulerAngles.y, 3);
         }
     }

@@ -221,6 +221,8 @@ public class MenuTests
         Player.Frame();
         Assert.False(duration.Interactable);
         Assert.All(advanced, e => Assert.False(e.Interactable));
+        // The note size opens on its stored value, within 50 to 100.
+        Assert.Equal((100, 50f, 100f), (v.SizeNotes, ui.Sliders["Size notes"].Min, ui.Sliders["Size notes"].Max));
 
         ui.Dropdowns["Mode"].value = 1;
         ui.Dropdowns["Music"].value = (int)Variables.Song.Kalinka;
