@@ -162,12 +162,16 @@ public class TrackerManagerV2 : Singleton<TrackerManagerV2>
         SteamVR_Events.DeviceConnected.Listen(OnDeviceConnected);
     }
 
+    private void OnDestroy()
+    {
+        SteamVR_Events.DeviceConnected.Remove(OnDeviceConnected);
+    }
+
     // For each OpenVR device check if it's a tracker and if it is call the OnDeviceConnected method.
     public void Start()
     {
-        // Only indices 0 to 15 are scanned at start; devices at higher indices are found only
-        // through the connection event.
-        for (uint i = 0; i < 16; i++)
+        // Every device index is scanned at start.
+        for (uint i = 0; i < OpenVR.k_unMaxTrackedDeviceCount; i++)
         {
             var (serialNumber, err) = GetSerialNumber(i);
             if (err == ETrackedPropertyError.TrackedProp_Success)
@@ -311,9 +315,11 @@ public class TrackerManagerV2 : Singleton<TrackerManagerV2>
             infos.Connected = true;
             infos.Representation.SetActive(true);
 
-            // Add throws if this index is already stored, for example if a second device reuses an
-            // index whose entry was not removed.
-            _trackers.Add(openVRIndex, infos);
+            // A new tracker may take the index of a disconnected one, whose serial is then
+            // forgotten.
+            if (_trackers.TryGetValue(openVRIndex, out TrackerInfo staleInfos))
+                _serialNumberToIndex.Remove(staleInfos.SerialNumber);
+            _trackers[openVRIndex] = infos;
             _serialNumberToIndex.Add(infos.SerialNumber, openVRIndex);
             eventToInvoke.Invoke(infos.Representation);
         }

@@ -44,7 +44,7 @@ namespace Valve.VR
     public static class OpenVR
     {
         // Device indices run from 0 to 63, as in the runtime.
-        private const uint MaxTrackedDeviceCount = 64;
+        public const uint k_unMaxTrackedDeviceCount = 64;
 
         private static readonly CVRSystem system = new CVRSystem();
         private static readonly Dictionary<uint, TrackedDevice> devices = new Dictionary<uint, TrackedDevice>();
@@ -64,9 +64,9 @@ namespace Valve.VR
         /// </summary>
         public static void Plug(uint index, string serialNumber, string modelName, ETrackedDeviceClass deviceClass, string hardwareRevision)
         {
-            if (index >= MaxTrackedDeviceCount)
+            if (index >= k_unMaxTrackedDeviceCount)
             {
-                throw new ArgumentOutOfRangeException(nameof(index), "A device index runs from 0 to " + (MaxTrackedDeviceCount - 1) + ".");
+                throw new ArgumentOutOfRangeException(nameof(index), "A device index runs from 0 to " + (k_unMaxTrackedDeviceCount - 1) + ".");
             }
             if (IsConnected(index))
             {
@@ -192,13 +192,19 @@ namespace Valve.VR
     public static class SteamVR_Events
     {
         /// <summary>
-        /// An event with two arguments: Listen adds a listener, Send calls them all.
+        /// An event with two arguments: Listen adds a listener, Remove takes it away, Send calls
+        /// them all.
         /// </summary>
         public class Event<T0, T1> : UnityEvent<T0, T1>
         {
             public void Listen(UnityAction<T0, T1> action)
             {
                 AddListener(action);
+            }
+
+            public void Remove(UnityAction<T0, T1> action)
+            {
+                listeners.Remove(action);
             }
 
             public void Send(T0 arg0, T1 arg1)

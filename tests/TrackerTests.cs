@@ -65,5 +65,11 @@ public class TrackerTests
         Assert.Same(shown, Representation(9));
         Assert.True(shown.activeSelf);
         Assert.Equal(9u, TrackerManagerV2.Instance.SerialNumberToIndex("C"));
+
+        // Another tracker at the index of an unplugged one takes that index.
+        OpenVR.Unplug(8);
+        OpenVR.Plug(8, "E", "vr_tracker_vive_3_0", ETrackedDeviceClass.GenericTracker, "product_rev 1.5.0");
+        Assert.Equal(8u, TrackerManagerV2.Instance.SerialNumberToIndex("E"));
+        Assert.True(Representation(8).activeSelf);
     }
 }
