@@ -223,6 +223,15 @@ public class MenuTests
         Assert.All(advanced, e => Assert.False(e.Interactable));
         // The note size opens on its stored value, within 50 to 100.
         Assert.Equal((100, 50f, 100f), (v.SizeNotes, ui.Sliders["Size notes"].Min, ui.Sliders["Size notes"].Max));
+        // Without a slider prefab a slider item is skipped, whether its label is new or taken.
+        SolviraGenerator.Instance.SliderPrefab = null;
+        foreach (string name in new[] { "Width", "Distance" })
+        {
+            LorreNix.DataModel.LocalizedString label = new LorreNix.DataModel.LocalizedString(name);
+            ui.GenerateUIItem(new SolviraGeneratorItem(label, SolviraGenerator.Instance.Model.CreateSliderParameter(label, 1, 0, 2, 1, "F0", ""), 5),
+                SolviraGenerator.Instance.ParametersContainer, SolviraGenerator.ItemType.Parameter, false);
+        }
+        Assert.False(ui.UiGroups.ContainsKey(5));
 
         ui.Dropdowns["Mode"].value = 1;
         ui.Dropdowns["Music"].value = (int)Variables.Song.Kalinka;

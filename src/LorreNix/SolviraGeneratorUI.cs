@@ -182,13 +182,14 @@ public class SolviraGeneratorUI {
 	}
 
 	private Parameters.SliderBlockV2 GenerateUISlider(ParameterValue pv, LocalizedString label, Transform container, bool generateBindings){
+		Parameters.SliderBlockV2 ui_slider = null;
 
 		if(SolviraGenerator.Instance.SliderPrefab != null){
 			GameObject slider = MonoBehaviour.Instantiate(SolviraGenerator.Instance.SliderPrefab, container);
 			slider.name = "Slider - " + label;
 			
 			UnityEngine.UI.Text ui_label;
-			Parameters.SliderBlockV2 ui_slider = slider.GetComponentInChildren<Parameters.SliderBlockV2>();
+			ui_slider = slider.GetComponentInChildren<Parameters.SliderBlockV2>();
 
 			if(ui_slider != null){
 
@@ -230,18 +231,18 @@ public class SolviraGeneratorUI {
 			
 		}
 
-		// If the prefab or the SliderBlockV2 is missing and no earlier slider used this label, the
-		// indexer throws KeyNotFoundException instead of returning null.
-		return Sliders[label.GetFromCurrentI2Language()];
+		// Null when the prefab or its SliderBlockV2 is missing.
+		return ui_slider;
 	}
 
 	private UnityEngine.UI.Toggle GenerateUIToggle(ParameterValue pv, LocalizedString label, Transform container, bool generateBindings){
+		UnityEngine.UI.Toggle ui_toggle = null;
 
 		if(SolviraGenerator.Instance.TogglePrefab != null){
 			GameObject toggle = MonoBehaviour.Instantiate(SolviraGenerator.Instance.TogglePrefab, container);
 			toggle.name = "Toggle - " + label;
 			
-			UnityEngine.UI.Toggle ui_toggle = toggle.GetComponentInChildren<UnityEngine.UI.Toggle>();
+			ui_toggle = toggle.GetComponentInChildren<UnityEngine.UI.Toggle>();
 
 			if(ui_toggle != null){ 
 
@@ -264,10 +265,11 @@ public class SolviraGeneratorUI {
 			}
 		}
 
-		return Toggles[label.GetFromCurrentI2Language()];
+		return ui_toggle;
 	}
 
 	private UnityEngine.UI.Dropdown GenerateUIDropdown(ParameterValue pv, LocalizedString label, Transform container, bool generateBindings){
+		UnityEngine.UI.Dropdown ui_dropdown = null;
 
 		if(SolviraGenerator.Instance.DropdownPrefab != null){
 			GameObject dropdown = MonoBehaviour.Instantiate(SolviraGenerator.Instance.DropdownPrefab, container);
@@ -282,7 +284,7 @@ public class SolviraGeneratorUI {
 				MonoBehaviour.Destroy(block_dropdown);
 			}
 			
-			UnityEngine.UI.Dropdown ui_dropdown = dropdown.GetComponentInChildren<UnityEngine.UI.Dropdown>();
+			ui_dropdown = dropdown.GetComponentInChildren<UnityEngine.UI.Dropdown>();
 
 			if(ui_dropdown != null){
 
@@ -315,16 +317,17 @@ public class SolviraGeneratorUI {
 			}
 		}
 
-		return Dropdowns[label.GetFromCurrentI2Language()];
+		return ui_dropdown;
 	}
 
 	private UnityEngine.UI.InputField GenerateUIInputfield(ParameterValue pv, LocalizedString label, Transform container, bool generateBindings){
+		UnityEngine.UI.InputField ui_inputfield = null;
 
 		if(SolviraGenerator.Instance.InputfieldPrefab != null){
 			GameObject inputfield = MonoBehaviour.Instantiate(SolviraGenerator.Instance.InputfieldPrefab, container);
 			inputfield.name = "Inputfield - " + label;
 			
-			UnityEngine.UI.InputField ui_inputfield = inputfield.GetComponentInChildren<UnityEngine.UI.InputField>();
+			ui_inputfield = inputfield.GetComponentInChildren<UnityEngine.UI.InputField>();
 
 			if(ui_inputfield != null){ 
 				string str_value = "";
@@ -385,10 +388,11 @@ public class SolviraGeneratorUI {
 			}
 		}
 
-		return Inputfields[label.GetFromCurrentI2Language()];
+		return ui_inputfield;
 	}
 
 	private UnityEngine.UI.Text GenerateUIText(ParameterValue pv, LocalizedString label, Transform container, bool generateBindings){
+		UnityEngine.UI.Text ui_text = null;
 
 		if(SolviraGenerator.Instance.TextPrefab != null){
 			GameObject text = MonoBehaviour.Instantiate(SolviraGenerator.Instance.TextPrefab, container);
@@ -431,10 +435,11 @@ public class SolviraGeneratorUI {
 			ApplyLabel(text, pv.Suffix, "Unit");
 			// The dictionary stores the "Value" text, not the root label, so callers update the
 			// displayed value through it.
-			Texts[label.GetFromCurrentI2Language()] = ApplyLabel(text, str_value, "Value");
+			ui_text = ApplyLabel(text, str_value, "Value");
+			Texts[label.GetFromCurrentI2Language()] = ui_text;
 		}
 
-		return Texts[label.GetFromCurrentI2Language()];
+		return ui_text;
 	}
 
 	private UnityEngine.UI.Text ApplyLabel(GameObject obj, string label, string searchFor = "Label"){
