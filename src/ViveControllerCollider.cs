@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Valve.VR;
 using Valve.VR.Extras;
@@ -12,7 +13,7 @@ public class ViveControllerCollider : MonoBehaviour
     [SerializeField] Collider coll;
     Vector3 oldPos;
     Transform tr;
-    PianoNote lastTouched;
+    HashSet<PianoNote> lastTouched = new HashSet<PianoNote>();
 
     void Start()
     {
@@ -40,6 +41,7 @@ public class ViveControllerCollider : MonoBehaviour
         // Uses a sphere of radius 0.012 on the Default layer only, and includes trigger colliders.
         RaycastHit[] result = Physics.SphereCastAll(oldPos, .012f, direction, distance, layerMask, QueryTriggerInteraction.Collide);
         bool found = false;
+        HashSet<PianoNote> touched = new HashSet<PianoNote>();
 
         foreach (var hit in result)
         {
@@ -51,18 +53,21 @@ public class ViveControllerCollider : MonoBehaviour
             if (touching != null)
             {
                 found = true;
-                // Each key fires once per continuous contact. lastTouched clears only on a frame
-                // whose sweep finds no key.
-                if (touching != lastTouched)
+                // Each key fires once per continuous contact: lastTouched holds every key of the
+                // last sweep that found any, and clears only on a frame whose sweep finds no key.
+                if (touched.Add(touching) && !lastTouched.Contains(touching))
                 {
                     touching.OnControllerHit(coll);
-                    lastTouched = touching;
                 }
             }
         }
         if (!found)
         {
-            lastTouched = null;
+            lastTouched.Clear();
+        }
+        else
+        {
+            lastTouched = touched;
         }
 
         oldPos = newPos;

@@ -319,6 +319,20 @@ public class GameTests
             Player.Frame();
         }
         Assert.Equal(2, Pitches(key).Count);
+
+        // Dragged down across two keys, sweeping over both on every frame: each sounds once.
+        Player.Run(0.4f);
+        PianoNote next = Host.Keys()[4];
+        stick.position = b.center + Vector3.up;
+        Player.Frame();
+        stick.position = b.center + Vector3.up * (b.extents.y + 0.05f);
+        Player.Frame();
+        for (int i = 0; i <= 25; i++)
+        {
+            stick.position = (i % 2 == 0 ? b.center : next.Coll.bounds.center) + Vector3.up * (b.extents.y - i * b.size.y / 25f);
+            Player.Frame();
+        }
+        Assert.Equal((3, 1), (Pitches(key).Count, Pitches(next).Count));
         Player.Run(0.4f);
         Assert.NotEmpty(InputDevices.Impulses(XRNode.LeftHand));
         Assert.All(InputDevices.Impulses(XRNode.LeftHand), a => Assert.Equal(0.75f, a));
