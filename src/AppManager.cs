@@ -279,7 +279,7 @@ public class AppManager : MonoBehaviour
                         }
                     }
 
-                    if (lastNotePlayed != Note.Silence)
+                    if (lastNotePlayed != Note.Silence && me.ElementNote != Note.Silence)
                     {
                         SheetManager.Instance.FinishNote(cptNotes, lastNotePlayed != me.ElementNote || lastOctavePlayed != me.ElementOctave);
                     }
@@ -288,7 +288,7 @@ public class AppManager : MonoBehaviour
                 }
                 while (lastNotePlayed == Note.Silence || (Time.time - timeStartGauge) / BeatsToSeconds(timeBeforeNote) <= 1.0f);
 
-                if (lastNotePlayed != Note.Silence)
+                if (lastNotePlayed != Note.Silence && me.ElementNote != Note.Silence)
                 {
                     SheetManager.Instance.FinishNote(cptNotes, lastNotePlayed != me.ElementNote || lastOctavePlayed != me.ElementOctave);
                     if (pn != null && Variables.Instance.DisplayNotes)
@@ -477,7 +477,7 @@ public class AppManager : MonoBehaviour
                     }
                 }
 
-                if (lastNotePlayed != Note.Silence)
+                if (lastNotePlayed != Note.Silence && me.ElementNote != Note.Silence)
                 {
                     SheetManager.Instance.FinishNote(cptNotes, lastNotePlayed != me.ElementNote || lastOctavePlayed != me.ElementOctave);
                 }
@@ -486,7 +486,7 @@ public class AppManager : MonoBehaviour
             }
             while (lastNotePlayed == Note.Silence || (Time.time - timeStartGauge) / BeatsToSeconds(timeBeforeNote) <= 1.0f);
 
-            if (lastNotePlayed != Note.Silence)
+            if (lastNotePlayed != Note.Silence && me.ElementNote != Note.Silence)
             {
                 SheetManager.Instance.FinishNote(cptNotes, lastNotePlayed != me.ElementNote || lastOctavePlayed != me.ElementOctave);
                 if (pn != null && Variables.Instance.DisplayNotes)

@@ -44,9 +44,9 @@ public class PatientManager_AutoStart_Menu : MonoBehaviour
 
         foreach (var button in startButtonList)
         {
-            // Only buttons active at Awake get a listener. If none of the pressed buttons has one,
-            // _startTriggered stays false and Update presses them again every frame.
-            if (button != null && button.gameObject.activeInHierarchy)
+            // Every listed button gets a listener, also one that becomes active later, so the
+            // first press stops Update from pressing them again.
+            if (button != null)
             {
                 button.onClick.AddListener(() =>
                 {
