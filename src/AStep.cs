@@ -86,6 +86,6 @@ public class AStep
 
     public override int GetHashCode()
     {
-        return this.Id.GetHashCode() ^ this.ParameterManager.GetHashCode();
+        return this.Id.GetHashCode();
     }
 }

@@ -96,6 +96,6 @@ public class ASubmodule
 
     public override int GetHashCode()
     {
-        return this.Id.GetHashCode() ^ this.Name.GetHashCode() ^ this.ParameterManager.GetHashCode();
+        return this.Id.GetHashCode();
     }
 }

@@ -74,7 +74,10 @@ public class LibraryTests
         module.AddParameter("speed", p);
         ASubmodule clone = module.Clone();
         Assert.True(clone == module);
-        Assert.Contains(clone, new HashSet<ASubmodule> { module });
+        HashSet<ASubmodule> modules = new HashSet<ASubmodule> { module };
+        Assert.Contains(clone, modules);
+        module.Name = "Keys";
+        Assert.Contains(module, modules);
         Assert.False(new ASubmodule(module) == module);
         clone.AddParameter("other", new AParameter());
         Assert.False(module.ParameterManager.Parameters.ContainsKey("other"));
