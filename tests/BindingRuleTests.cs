@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using LorreNix;
 using LorreNix.Parameters;
 using UnityEngine;
@@ -119,9 +118,7 @@ public class BindingRuleTests
         Store store = new Store();
         SolviraDataBinding binding = new GameObject("Binding").AddComponent<SolviraDataBinding>();
         InputField speed = new GameObject("Speed").AddComponent<InputField>();
-        CultureInfo culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
+        Host.WithCulture("de-DE", () =>
         {
             binding.BindInputfieldToFloat("speed", () => store.Speed, speed, "F2");
             speed.text = "1.5";
@@ -129,11 +126,7 @@ public class BindingRuleTests
             store.Speed = 0.25f;
             Player.Frame();
             Assert.Equal((0.25f, "0.25"), (store.Speed, speed.text));
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
+        });
 
         InputField count = new GameObject("Count").AddComponent<InputField>();
         InputField total = new GameObject("Total").AddComponent<InputField>();

@@ -66,5 +66,22 @@ public static class Host
         }
     }
 
+    /// <summary>
+    /// Runs the action under this culture, then puts the real one back.
+    /// </summary>
+    public static void WithCulture(string name, Action action)
+    {
+        System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentCulture;
+        try
+        {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(name);
+            action();
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = before;
+        }
+    }
+
     public static PianoNote[] Keys() => PianoManager.Instance.PianoNotes.Values.OrderBy(k => (int)k.KeyOctave * 12 + (int)k.KeyNote).ToArray();
 }

@@ -34,17 +34,11 @@ public class MelodyTests
         Assert.Equal(8, melody.LoadMelodyFromFile("Melodies/" + Variables.Song.FrereJacques));
         Assert.Equal(0, melody.LoadMelodyFromFile("Melodies/Missing"));
         // Durations are written with a point whatever the machine's culture.
-        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-        try
+        Host.WithCulture("de-DE", () =>
         {
             Assert.Equal(2, melody.LoadMelodyFromString("Test\n100\nDo Octave_4 0.5\nRe Octave_4 1.5", true));
             Assert.Equal(2f, melody.MelodyDuration());
-        }
-        finally
-        {
-            System.Globalization.CultureInfo.CurrentCulture = culture;
-        }
+        });
         Assert.Equal(1f, Melody.BeatsToSeconds(2f));
         Assert.Equal(2f, Melody.SecondsToBeats(1f));
     }
