@@ -143,21 +143,21 @@ public class SheetManager : MonoBehaviour
 
                 PianoNote keyToGoTo = PianoManager.Instance.GetPianoNote(me.ElementNote, me.ElementOctave);
 
-                var yPos = base.transform.position.y + beat * heightPerBeat;
+                var yPos = transform.position.y + beat * heightPerBeat;
                 var corners = new Vector3[4];
                 img.rectTransform.GetWorldCorners(corners);
                 var height = corners[1].y - corners[0].y;
                 yPos += height / 2f;
                 if (!Variables.Instance.DisplayNotes)
                 {
-                    var xPos = base.transform.position.x;
+                    var xPos = transform.position.x;
                     var zPos = 0f;
                     newSheetNote.transform.position = new Vector3(xPos, yPos, zPos);
                     newSheetNote.transform.localPosition = newSheetNote.transform.localPosition.WithZ(0);
                 }
                 else
                 {
-                    Vector3 projectOn = new Vector3(keyToGoTo.transform.position.x, base.transform.position.y, keyToGoTo.transform.position.z);
+                    Vector3 projectOn = new Vector3(keyToGoTo.transform.position.x, transform.position.y, keyToGoTo.transform.position.z);
                     var dir = keyToGoTo.transform.forward;
                     projectOn -= keyToGoTo.transform.forward / 10f;
                     var ray = new Ray(projectOn, dir * 5f);

@@ -523,10 +523,10 @@ public class UIManager : MonoBehaviour
         // Non editable elements in play mode
         foreach (var obj in SolviraGenerator.Instance.Ui.UiGroups[1])
         {
-            UIEnabler obje = obj.GetComponent<UIEnabler>();
-            if (obje != null)
+            UIEnabler enabler = obj.GetComponent<UIEnabler>();
+            if (enabler != null)
             {
-                this.nonEditableInPlayModeSettingsEnablers.Add(obje);
+                this.nonEditableInPlayModeSettingsEnablers.Add(enabler);
             }
         }
 
@@ -542,16 +542,16 @@ public class UIManager : MonoBehaviour
         // Advanced settings UI enablers
         foreach (var obj in SolviraGenerator.Instance.Ui.UiGroups[3])
         {
-            UIEnabler obje = obj.GetComponent<UIEnabler>();
-            if (obje != null)
+            UIEnabler enabler = obj.GetComponent<UIEnabler>();
+            if (enabler != null)
             {
-                this.advancedSettingsEnablers.Add(obje);
+                this.advancedSettingsEnablers.Add(enabler);
 
                 // Text color settings for first element
                 if (AppManager.Instance == null)
                 {
-                    obje.textColor = Color.white;
-                    obje.textColorDisabled = new Color(.85f, .85f, .85f, 1f);
+                    enabler.textColor = Color.white;
+                    enabler.textColorDisabled = new Color(.85f, .85f, .85f, 1f);
                 }
             }
         }
