@@ -29,8 +29,8 @@ public class DetailsScore : MonoBehaviour
         
         // Each part is measured against half of the full song maximum, not against the score so
         // far.
-        var targetScorePrecision = (int)((float)AppManager.Instance.ScorePrecision / ((float)(AppManager.Instance.MaxSongScore() / 2.0f)) * 100f);
-        var targetScoreTiming = (int)((float)AppManager.Instance.ScoreTiming / ((float)(AppManager.Instance.MaxSongScore() / 2.0f)) * 100f);
+        var targetScorePrecision = (int)(AppManager.Instance.ScorePrecision / (AppManager.Instance.MaxSongScore() / 2.0f) * 100f);
+        var targetScoreTiming = (int)(AppManager.Instance.ScoreTiming / (AppManager.Instance.MaxSongScore() / 2.0f) * 100f);
 
         currentPercentPrecision = 0;
         currentPercentTiming = 0;

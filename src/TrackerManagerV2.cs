@@ -254,7 +254,7 @@ public class TrackerManagerV2 : Singleton<TrackerManagerV2>
             {
                 // Else, create a fresh new tracker. Fill it's informations and create the representation gameObject
                 infos.SerialNumber = serialNumber;
-                infos.Representation = (GameObject)Instantiate(_trackerPrefab, _trackerContainer);
+                infos.Representation = Instantiate(_trackerPrefab, _trackerContainer);
                 infos.Representation.name = _trackerPrefab.name + "_" + serialNumber;
                 infos.TrackedObjectComponent = infos.Representation.AddComponent<SteamVR_TrackedObject>();
 

@@ -36,7 +36,7 @@ namespace LorreNix.DataModel
                 case ParameterType.Int: return (int)Value;
                 case ParameterType.Float: return (int)(float)Value;
                 case ParameterType.Slider: return (int)((ParameterSlider)Value).Value;
-                case ParameterType.Dropdown: return (int)((ParameterDropdown)Value).Value;
+                case ParameterType.Dropdown: return ((ParameterDropdown)Value).Value;
                 default: return 0;
             }
         }
@@ -50,8 +50,8 @@ namespace LorreNix.DataModel
             {
                 case ParameterType.Int: return (int)Value;
                 case ParameterType.Float: return (float)Value;
-                case ParameterType.Slider: return (float)((ParameterSlider)Value).Value;
-                case ParameterType.Dropdown: return (float)((ParameterDropdown)Value).Value;
+                case ParameterType.Slider: return ((ParameterSlider)Value).Value;
+                case ParameterType.Dropdown: return ((ParameterDropdown)Value).Value;
                 default: return 0f;
             }
         }
@@ -104,7 +104,7 @@ namespace LorreNix.DataModel
                     Vector3 v = (Vector3)Value;
                     return new Vector2(v.x, v.y);
                 default:
-                    return new Vector2(0, 0);
+                    return Vector2.zero;
             }
         }
 
@@ -121,7 +121,7 @@ namespace LorreNix.DataModel
                 case ParameterType.Vector3:
                     return (Vector3)Value;
                 default:
-                    return new Vector3(0, 0, 0);
+                    return Vector3.zero;
             }
         }
 
@@ -187,8 +187,8 @@ namespace LorreNix.DataModel
             {
                 case ParameterType.Int: return CompareNumber((int)a.value, (int)b.value);
                 case ParameterType.Float: return CompareNumber((float)a.value, (float)b.value);
-                case ParameterType.Slider: return CompareNumber((float)((ParameterSlider)a.value).Value, (float)((ParameterSlider)b.value).Value);
-                case ParameterType.Dropdown: return CompareNumber((float)((ParameterDropdown)a.value).Value, (float)((ParameterDropdown)b.value).Value);
+                case ParameterType.Slider: return CompareNumber(((ParameterSlider)a.value).Value, ((ParameterSlider)b.value).Value);
+                case ParameterType.Dropdown: return CompareNumber(((ParameterDropdown)a.value).Value, ((ParameterDropdown)b.value).Value);
                 default: return 0;
             }
         }
@@ -203,8 +203,8 @@ namespace LorreNix.DataModel
             {
                 case ParameterType.Int: return CompareNumber((int)a, b);
                 case ParameterType.Float: return CompareNumber((float)a, b);
-                case ParameterType.Slider: return CompareNumber((float)((ParameterSlider)a).Value, b);
-                case ParameterType.Dropdown: return CompareNumber((float)((ParameterDropdown)a).Value, b);
+                case ParameterType.Slider: return CompareNumber(((ParameterSlider)a).Value, b);
+                case ParameterType.Dropdown: return CompareNumber(((ParameterDropdown)a).Value, b);
                 default: return 0;
             }
         }
