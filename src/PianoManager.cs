@@ -251,8 +251,7 @@ public class PianoManager : MonoBehaviour
         curvedUI.Angle = angle; // sometimes a frame too late ???
         yield return new WaitForEndOfFrame();
         float dists = Variables.Instance.Distance;
-        Vector3 center;
-        center = new Vector3(0.0f, 0.0f, 0.0f);
+        Vector3 center = Vector3.zero;
         foreach (PianoNote p in PianoNotes.Values)
         {
             // Each key's flat x is mapped to an angle across the arc, e.g. x = width / 2 with
@@ -282,8 +281,8 @@ public class PianoManager : MonoBehaviour
 
             GameObject i = Instantiate(prefabIndicator);
             i.transform.SetParent(sheetIndicators);
-            i.transform.localScale = new Vector3(1f, 1f, 1f);
-            i.transform.localPosition = new Vector3();
+            i.transform.localScale = Vector3.one;
+            i.transform.localPosition = Vector3.zero;
             p.Indicator = i.GetComponent<Image>();
             p.Indicator.color = p.Indicator.color.WithA(0f);
         }

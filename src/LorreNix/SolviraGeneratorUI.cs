@@ -60,9 +60,9 @@ public class SolviraGeneratorUI {
 			}
 
 		}else if(item.IsSeparator){ //The object generate is a separator
-			GameObject ui_seprator = GenerateUISeparator(container);
-			if(ui_seprator != null){
-				AddToGroup(ui_seprator, item.UiGroup);
+			GameObject ui_separator = GenerateUISeparator(container);
+			if(ui_separator != null){
+				AddToGroup(ui_separator, item.UiGroup);
 				return;
 			}
 
@@ -458,7 +458,7 @@ public class SolviraGeneratorUI {
 		
 		// The first Text whose name contains the key wins, in hierarchy order; "Label" also
 		// matches a child named for example "ValueLabel".
-		Text[] texts = new List<Text>(obj.GetComponentsInChildren<Text>()).ToArray();
+		Text[] texts = obj.GetComponentsInChildren<Text>();
 		
 		foreach(Text text in texts){
 			if(text.name.Contains(searchFor)){
