@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules the menu's jobs rest on: SolviraDataBinding's two directions and its input fields,
+/// The rules the menu rests on: SolviraDataBinding's two directions and its input fields,
 /// SliderBlockV2's range and steps, UIEnabler's colours.
 /// </summary>
 public class BindingRuleTests

@@ -13,7 +13,7 @@ using Xunit;
 using static Melody;
 
 /// <summary>
-/// The game scene's jobs (13 to 25, 27 to 30), played through the scene that example/ builds.
+/// The game scene, played through the scene that example/ builds.
 /// </summary>
 public class GameTests
 {

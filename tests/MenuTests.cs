@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 2 to 12: the menu scene that example/ builds, behind the licence gate.
+/// The menu scene that example/ builds, behind the licence gate.
 /// </summary>
 public class MenuTests
 {

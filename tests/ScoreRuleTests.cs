@@ -6,7 +6,7 @@ using Xunit;
 using static Melody;
 
 /// <summary>
-/// The rules the game's jobs rest on: the note score, the step-by-step segments and maximum, the
+/// The rules the game rests on: the note score, the step-by-step segments and maximum, the
 /// score percentages and the shuffle of songs.
 /// </summary>
 public class ScoreRuleTests
