@@ -142,28 +142,28 @@ namespace LorreNix
                     // by more than 0.0001. Text the user is typing, such as "1.50" against 1.5,
                     // therefore stays untouched and the caret is not reset.
                     var floatvalue = GetFloat(varname);
-                    float ifv1;
+                    float typedFloat;
                     // float.TryParse uses the current culture and takes no group separators. If
                     // "1.5" fails under a comma-decimal culture, it is retried as "1,5".
-                    if (float.TryParse(i.Key.text, NumberStyles.Float, null, out ifv1))
+                    if (float.TryParse(i.Key.text, NumberStyles.Float, null, out typedFloat))
                     {
-                        if (Mathf.Abs(floatvalue - ifv1) > 0.0001f)
+                        if (Mathf.Abs(floatvalue - typedFloat) > 0.0001f)
                             i.Key.text = GetFloat(varname).ToString(i.Value.Format).Replace(",", ".");
                     }
-                    else if (float.TryParse(i.Key.text.Replace(".", ","), NumberStyles.Float, null, out ifv1))
+                    else if (float.TryParse(i.Key.text.Replace(".", ","), NumberStyles.Float, null, out typedFloat))
                     {
-                        if (Mathf.Abs(floatvalue - ifv1) > 0.0001f)
+                        if (Mathf.Abs(floatvalue - typedFloat) > 0.0001f)
                             i.Key.text = GetFloat(varname).ToString(i.Value.Format).Replace(",", ".");
                     }
                 }
                 else if (intVariables.ContainsKey(varname))
                 {
                     var intvalue = GetInt(varname);
-                    int iiv1;
+                    int typedInt;
                     // Text that does not parse as an int is left as it is until editing ends.
-                    if (int.TryParse(i.Key.text, NumberStyles.Number, null, out iiv1))
+                    if (int.TryParse(i.Key.text, NumberStyles.Number, null, out typedInt))
                     {
-                        if (Mathf.Abs(intvalue - iiv1) > 0.0001f)
+                        if (Mathf.Abs(intvalue - typedInt) > 0.0001f)
                             i.Key.text = GetInt(varname).ToString(i.Value.Format);
                     }
                 }
@@ -178,11 +178,10 @@ namespace LorreNix
         {
             if (!textDataBindings.ContainsKey(text))
             {
-                string tp = "int";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "int");
                 textDataBindings[text] = item;
-                var set = new SolviraDataBindingAccessor<int>(expr);
-                intVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<int>(expr);
+                intVariables[n] = accessor;
             }
             else
             {
@@ -194,11 +193,10 @@ namespace LorreNix
         {
             if (!textDataBindings.ContainsKey(text))
             {
-                string tp = "float";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "float");
                 textDataBindings[text] = item;
-                var set = new SolviraDataBindingAccessor<float>(expr);
-                floatVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<float>(expr);
+                floatVariables[n] = accessor;
             }
             else
             {
@@ -210,11 +208,10 @@ namespace LorreNix
         {
             if (!textDataBindings.ContainsKey(text))
             {
-                string tp = "string";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "string");
                 textDataBindings[text] = item;
-                var set = new SolviraDataBindingAccessor<string>(expr);
-                stringVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<string>(expr);
+                stringVariables[n] = accessor;
             }
             else
             {
@@ -226,11 +223,10 @@ namespace LorreNix
         {
             if (!sliderDataBindings.ContainsKey(sl))
             {
-                string tp = "float";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "float");
                 sliderDataBindings[sl] = item;
-                var set = new SolviraDataBindingAccessor<float>(expr);
-                floatVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<float>(expr);
+                floatVariables[n] = accessor;
 
                 // Listeners are added only when autoAddEvents is set at bind time. Changing the
                 // flag later does not add or remove existing listeners.
@@ -247,11 +243,10 @@ namespace LorreNix
         {
             if (!sliderDataBindings.ContainsKey(sl))
             {
-                string tp = "int";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "int");
                 sliderDataBindings[sl] = item;
-                var set = new SolviraDataBindingAccessor<int>(expr);
-                intVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<int>(expr);
+                intVariables[n] = accessor;
 
                 if (autoAddEvents)
                     sl.OnValueChanged.AddListener((float x) => OnSliderChanged(sl));
@@ -266,11 +261,10 @@ namespace LorreNix
         {
             if (!toggleDataBindings.ContainsKey(tg))
             {
-                string tp = "bool";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "bool");
                 toggleDataBindings[tg] = item;
-                var set = new SolviraDataBindingAccessor<bool>(expr);
-                boolVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<bool>(expr);
+                boolVariables[n] = accessor;
 
                 if (autoAddEvents)
                     tg.onValueChanged.AddListener((bool x) => OnToggleChanged(tg) );
@@ -285,11 +279,10 @@ namespace LorreNix
         {
             if (!dropdownDataBindings.ContainsKey(dd))
             {
-                string tp = "int";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "int");
                 dropdownDataBindings[dd] = item;
-                var set = new SolviraDataBindingAccessor<int>(expr);
-                intVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<int>(expr);
+                intVariables[n] = accessor;
 
                 if (autoAddEvents)
                     dd.onValueChanged.AddListener((int x) => OnDropdownChanged(dd));
@@ -304,14 +297,13 @@ namespace LorreNix
         {
             if (!inputfieldDataBindings.ContainsKey(inp))
             {
-                string tp = "int";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "int");
                 inputfieldDataBindings[inp] = item;
-                var set = new SolviraDataBindingAccessor<int>(expr);
-                intVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<int>(expr);
+                intVariables[n] = accessor;
                 // The field is filled immediately so it shows the current value before the first
                 // physics tick.
-                inp.text = set.Get().ToString(f);
+                inp.text = accessor.Get().ToString(f);
 
                 if (autoAddEvents)
                 {
@@ -331,14 +323,13 @@ namespace LorreNix
         {
             if (!inputfieldDataBindings.ContainsKey(inp))
             {
-                string tp = "float";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "float");
                 inputfieldDataBindings[inp] = item;
-                var set = new SolviraDataBindingAccessor<float>(expr);
-                floatVariables[n] = set;
+                var accessor = new SolviraDataBindingAccessor<float>(expr);
+                floatVariables[n] = accessor;
 
-                Debug.Log("BindInputfieldToFloat " + inp.name + " = " + inp.text + " => " + set.Get().ToString(f));
-                inp.text = set.Get().ToString(f);
+                Debug.Log("BindInputfieldToFloat " + inp.name + " = " + inp.text + " => " + accessor.Get().ToString(f));
+                inp.text = accessor.Get().ToString(f);
 
                 if (autoAddEvents)
                 {
@@ -356,12 +347,11 @@ namespace LorreNix
         {
             if (!inputfieldDataBindings.ContainsKey(inp))
             {
-                string tp = "string";
-                var item = new SolviraDataBindingItem(n, f, tp);
+                var item = new SolviraDataBindingItem(n, f, "string");
                 inputfieldDataBindings[inp] = item;
-                var set = new SolviraDataBindingAccessor<string>(expr);
-                stringVariables[n] = set;
-                inp.text = set.Get();
+                var accessor = new SolviraDataBindingAccessor<string>(expr);
+                stringVariables[n] = accessor;
+                inp.text = accessor.Get();
 
                 if (autoAddEvents)
                 {
