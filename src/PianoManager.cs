@@ -250,7 +250,7 @@ public class PianoManager : MonoBehaviour
         }
         curvedUI.Angle = angle; // sometimes a frame too late ???
         yield return new WaitForEndOfFrame();
-        float dists = Variables.Instance.Distance;
+        float distance = Variables.Instance.Distance;
         Vector3 center = Vector3.zero;
         foreach (PianoNote p in PianoNotes.Values)
         {
@@ -259,7 +259,7 @@ public class PianoManager : MonoBehaviour
             // distance from it, scaled by the key width.
             float v = p.transform.localPosition.x / width * angle; // v is the angle associated with the vertex
                                                                    // we need to add some offset
-            float offset = p.Coll.bounds.size.x / (dists * 0.018f);
+            float offset = p.Coll.bounds.size.x / (distance * 0.018f);
             v -= offset * (v - angle / 2f) / (angle / 2f);
 
             float signedAngle = (v) * Mathf.Deg2Rad;
@@ -267,9 +267,9 @@ public class PianoManager : MonoBehaviour
 
             // The angle is shifted by -angle / 2 so the arc is centred on the forward direction,
             // with the key placed at radius Distance from the origin.
-            float newX = center.x + dists * Mathf.Sin(signedAngle + offsetAngle);
+            float newX = center.x + distance * Mathf.Sin(signedAngle + offsetAngle);
             float newY = p.transform.position.y;
-            float newZ = center.z + dists * Mathf.Cos(signedAngle + offsetAngle);
+            float newZ = center.z + distance * Mathf.Cos(signedAngle + offsetAngle);
 
             Vector3 v3 = new Vector3(newX, newY, newZ);
             p.transform.position = v3 + this.center;

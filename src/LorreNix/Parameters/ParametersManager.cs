@@ -263,8 +263,7 @@ public class DropdownParameter {
 	/// </summary>
 	public static DropdownParameter FromSerialiezedObject(string str){
 		try {
-			var ret = JsonConvert.DeserializeObject<DropdownParameter>(str);
-			return ret;
+			return JsonConvert.DeserializeObject<DropdownParameter>(str);
 		}catch (System.Exception e){
 			return null;
 		}
@@ -293,8 +292,7 @@ public class SliderParameter {
 	}
 	public static SliderParameter FromSerialiezedObject(string str){
 		try {
-			var ret = JsonConvert.DeserializeObject<SliderParameter>(str);
-			return ret;
+			return JsonConvert.DeserializeObject<SliderParameter>(str);
 		}catch (System.Exception e){
 			return null;
 		}
