@@ -40,7 +40,6 @@ public class ViveControllerCollider : MonoBehaviour
         int layerMask = 1 << 0; // Default
         // Uses a sphere of radius 0.012 on the Default layer only, and includes trigger colliders.
         RaycastHit[] result = Physics.SphereCastAll(oldPos, .012f, direction, distance, layerMask, QueryTriggerInteraction.Collide);
-        bool found = false;
         HashSet<PianoNote> touched = new HashSet<PianoNote>();
 
         foreach (var hit in result)
@@ -52,23 +51,15 @@ public class ViveControllerCollider : MonoBehaviour
             PianoNote touching = hit.collider.gameObject.GetComponentInParent<PianoNote>();
             if (touching != null)
             {
-                found = true;
-                // Each key fires once per continuous contact: lastTouched holds every key of the
-                // last sweep that found any, and clears only on a frame whose sweep finds no key.
+                // Each key fires once per continuous contact: lastTouched holds the keys of the
+                // last downward sweep, so a sweep that finds no key empties it.
                 if (touched.Add(touching) && !lastTouched.Contains(touching))
                 {
                     touching.OnControllerHit(coll);
                 }
             }
         }
-        if (!found)
-        {
-            lastTouched.Clear();
-        }
-        else
-        {
-            lastTouched = touched;
-        }
+        lastTouched = touched;
 
         oldPos = newPos;
     }
