@@ -29,17 +29,4 @@ public class ParameterManager
         }
         return ret;
     }
-
-    /// <summary>
-    /// Computed from the keys and the parameters' own hash codes, so a manager and its Clone hash alike.
-    /// </summary>
-    public override int GetHashCode()
-    {
-        int hash = 0;
-        foreach (var item in this.Parameters)
-        {
-            hash ^= System.HashCode.Combine(item.Key, item.Value);
-        }
-        return hash;
-    }
 }
